@@ -99,7 +99,7 @@ namespace WaveEditor
             // upper edge.
             fh = 5000.0 / sampleRate;
 
-            fft = new Fft(winSize, Fft.WindowEnum.Hamming, useReal: true);
+            fft = new Fft(winSize, Fft.WindowEnum.Hamming, doScale: true);
             dctcepst = new Dct(winSize / 2, 0.5f);
 
             MelBankM(numCepstralFilters, winSize, m_SampleRate, fl, fh, out lstMelIdx, out lstMelVal);
