@@ -37,7 +37,7 @@ namespace SeFiRe
             }
             catch
             {
-                selectedClassifier = ClassifierTypeEnum.MusicSpeechFast;
+                selectedClassifier = ClassifierTypeEnum.FourClassLogistic;
             }
             // Writes the value back so the setting holds a valid int from now on.
             Settings.Default["ClassifierType"] = (int) selectedClassifier;
@@ -72,10 +72,10 @@ namespace SeFiRe
         private readonly BindingSource bsMarkers = new BindingSource();
         readonly Dictionary<ClassifierTypeEnum, string> classifiers = new Dictionary<ClassifierTypeEnum, string>
         {
-            {ClassifierTypeEnum.MusicSpeechFast, "speech/solo/choir/instr. fast"},
-            {ClassifierTypeEnum.MusicSpeechSlow, "speech/solo/choir/instr. deep"},
-            {ClassifierTypeEnum.MusicSpeechBF, "speech/solo/choir/instr./bell fast"},
-            {ClassifierTypeEnum.SpeechMusicFast, "speech/music fast"}
+            {ClassifierTypeEnum.FourClassLogistic, "speech/solo/choir/instr. fast"},
+            {ClassifierTypeEnum.FourClassDeep, "speech/solo/choir/instr. deep"},
+            {ClassifierTypeEnum.FiveClassLogistic, "speech/solo/choir/instr./bell fast"},
+            {ClassifierTypeEnum.TwoClassLogistic, "speech/music fast"}
         };
 
         private void WavEditor_MovedToNewMarkerEvent(AudioMarker m)
