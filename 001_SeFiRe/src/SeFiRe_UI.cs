@@ -70,7 +70,7 @@ namespace SeFiRe
         /// constructor binds it.
         /// </summary>
         private readonly BindingSource bsMarkers = new BindingSource();
-        readonly Dictionary<ClassifierTypeEnum, string> classifiers = new Dictionary<ClassifierTypeEnum, string>
+        internal static readonly Dictionary<ClassifierTypeEnum, string> classifiers = new Dictionary<ClassifierTypeEnum, string>
         {
             {ClassifierTypeEnum.FourClassLogistic, "speech/solo/choir/instr. fast"},
             {ClassifierTypeEnum.FourClassDeep, "speech/solo/choir/instr. deep"},

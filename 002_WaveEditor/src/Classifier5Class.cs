@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace WaveEditor
+{
+    /// <summary>
+    /// Speech, solo, choir, instrumental and bell. The project holds no five-class coefficients,
+    /// so this runs the four-class model and gives bell a probability of 0.
+    /// </summary>
+    class Classifier5Class : Classifier4Class
+    {
+        public override void AnalyzeData(float[] wavData, int wavDataLength, bool isLastFrame, List<FeatureExtractor> extractorPipe)
+        {
+            base.AnalyzeData(wavData, wavDataLength, isLastFrame, extractorPipe);
+
+            // Rows are replaced within the same list, since readers hold its reference.
+            for (int i = 0; i < ResultBuffer.Count; i++)
+            {
+                float[] p = ResultBuffer[i];
+                ResultBuffer[i] = new[] { p[0], p[1], p[2], 0f, p[3] };
+            }
+        }
+
+        /// <summary>
+        /// Probability columns are read against this order.
+        /// </summary>
+        public override List<string> ClassNames { get; } = new List<string>() { "solo", "choir", "instrumental", "bell", "speech" };
+    }
+}

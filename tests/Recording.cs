@@ -1,0 +1,71 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using NAudio.Wave;
+
+namespace Tests
+{
+    /// <summary>
+    /// Test recordings at 22050 Hz mono: espeak-ng speech, 3 s of silence, a 20 s tremolo chord,
+    /// 3 s of silence and speech again. Made once per test run in a temporary folder.
+    /// </summary>
+    static class Recording
+    {
+        public const int Rate = 22050;
+        private static readonly Lazy<string> s_Mix = new Lazy<string>(MakeMix);
+
+        public static string Dir { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sefire-tests-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        /// <summary>A fresh copy of the mix, so that each test has its own .sfr cache.</summary>
+        public static string CopyOfMix()
+        {
+            string copy = Path.Combine(Dir, Guid.NewGuid().ToString("N") + ".wav");
+            File.Copy(s_Mix.Value, copy);
+            return copy;
+        }
+
+        /// <summary>Where the speech ends and the chord begins and ends, in seconds.</summary>
+        public static float SpeechEnd, ChordStart, ChordEnd;
+
+        private static string MakeMix()
+        {
+            string speech = Path.Combine(Dir, "speech.wav");
+            var p = Process.Start(new ProcessStartInfo("espeak-ng", "-s 150 -w \"" + speech + "\" \"The weather today is mild, with a light wind from the west. " +
+                "In the afternoon some clouds may bring a short shower, but the evening will be dry and calm.\"") { UseShellExecute = false });
+            p.WaitForExit();
+
+            string mix = Path.Combine(Dir, "mix.wav");
+            using (var reader = new WaveFileReader(speech))
+            using (var writer = new WaveFileWriter(mix, new WaveFormat(Rate, 16, 1)))
+            {
+                var samples = reader.ToSampleProvider();
+                var buffer = new float[Rate];
+                int n;
+                while ((n = samples.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    writer.WriteSamples(buffer, 0, n);
+                }
+                SpeechEnd = (float)reader.TotalTime.TotalSeconds;
+                Write(writer, 3, t => 0);
+                ChordStart = SpeechEnd + 3;
+                Write(writer, 20, t => (float)(0.25 * (Math.Sin(2 * Math.PI * 440 * t) + Math.Sin(2 * Math.PI * 660 * t)) * (1 - 0.4 * (0.5 + 0.5 * Math.Sin(2 * Math.PI * 2 * t)))));
+                ChordEnd = ChordStart + 20;
+                Write(writer, 3, t => 0);
+                reader.Position = 0;
+                while ((n = samples.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    writer.WriteSamples(buffer, 0, n);
+                }
+            }
+            return mix;
+        }
+
+        private static void Write(WaveFileWriter writer, int seconds, Func<double, float> signal)
+        {
+            for (int i = 0; i < seconds * Rate; i++)
+            {
+                writer.WriteSample(signal((double)i / Rate));
+            }
+        }
+    }
+}
