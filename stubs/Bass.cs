@@ -85,7 +85,7 @@ namespace Un4seen.Bass
         private static readonly Dictionary<int, Channel> Channels = new Dictionary<int, Channel>();
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
         private static int s_Next, s_Freq;
-        private static Timer s_Timer;
+        private static Thread s_Device;
         private static BASSError s_Error;
 
         internal static int Add(Channel c)
@@ -106,13 +106,15 @@ namespace Un4seen.Bass
 
         public static bool BASS_Init(int device, int freq, BASSInit flags, IntPtr win)
         {
-            if (s_Timer != null)
+            if (s_Device != null)
             {
                 s_Error = BASSError.BASS_ERROR_ALREADY;
                 return false;
             }
             s_Freq = freq;
-            s_Timer = new Timer(Step, null, 10, 10);
+            // A thread of its own, like a sound device's, so a busy thread pool cannot stall it.
+            s_Device = new Thread(Run) { IsBackground = true };
+            s_Device.Start();
             s_Error = BASSError.BASS_OK;
             return true;
         }
@@ -120,7 +122,7 @@ namespace Un4seen.Bass
         public static bool BASS_GetInfo(BASS_INFO info)
         {
             info.freq = s_Freq;
-            return s_Timer != null;
+            return s_Device != null;
         }
 
         public static BASSError BASS_ErrorGetCode() => s_Error;
@@ -129,14 +131,13 @@ namespace Un4seen.Bass
         {
             lock (Channels)
                 foreach (var c in Channels.Values) c.Playing = false;
-            return s_Timer != null;
+            return s_Device != null;
         }
 
         public static bool BASS_Free()
         {
-            if (s_Timer == null) return false;
-            s_Timer.Dispose();
-            s_Timer = null;
+            if (s_Device == null) return false;
+            s_Device = null;
             lock (Channels)
             {
                 foreach (var c in Channels.Values) c.File?.Dispose();
@@ -147,7 +148,7 @@ namespace Un4seen.Bass
 
         public static int BASS_StreamCreateFile(string file, long offset, long length, BASSFlag flags)
         {
-            if (s_Timer == null) return 0;
+            if (s_Device == null) return 0;
             try
             {
                 var r = new AudioFileReader(file);
@@ -254,9 +255,17 @@ namespace Un4seen.Bass
             return d == null ? -1 : d.Read(buffer, 0, length / 4) * 4;
         }
 
-        // Timer tick: moves the source of each playing tempo stream on by the wall time since the
+        private static void Run()
+        {
+            for (Thread me = Thread.CurrentThread; s_Device == me; Thread.Sleep(10))
+            {
+                Step();
+            }
+        }
+
+        // Device tick: moves the source of each playing tempo stream on by the wall time since the
         // last tick and calls the END syncs, outside the lock, of those that reached the end.
-        private static void Step(object state)
+        private static void Step()
         {
             var ended = new List<Action>();
             lock (Channels)

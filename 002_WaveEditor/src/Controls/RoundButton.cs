@@ -80,12 +80,15 @@ namespace WaveEditor.Controls{
 
             Invalidate();
             Update();
+            // Mono's ButtonBase raises Click from its own mouse handlers.
+            base.OnMouseDown(mevent);
         }
         protected override void OnMouseUp(MouseEventArgs mevent) {
             m_Status &= ~Status.Down;
 
             Invalidate();
             Update();
+            base.OnMouseUp(mevent);
         }
         protected override void OnMouseLeave(EventArgs e) {
             m_Status &= ~Status.Over;
