@@ -14,6 +14,7 @@ namespace SeFiRe
     {
         private readonly WaveEditorControl wavEditor;
         private bool bIgnorePositionChanged;
+        private int lastMarkerPosition = -1;
         private ClassifierTypeEnum selectedClassifier;
 
         public SeFiRe()
@@ -59,6 +60,10 @@ namespace SeFiRe
             colTime.DataPropertyName = "StartTime";
             colDescription.DataPropertyName = "Label";
             dgrMarkers.DataError += DgrMarkersOnDataError;
+            // Mono's BindingSource raises no ItemChanged when the grid edits a marker, so the edit
+            // is passed on once the grid is done with it.
+            dgrMarkers.CellValueChanged += (s, e) => BeginInvoke((MethodInvoker)(() =>
+                BsMarkersOnListChanged(s, new ListChangedEventArgs(ListChangedType.ItemChanged, e.RowIndex))));
             // Must be off before DataSource is set, or the grid adds a column for every
             // AudioMarker property next to the three designer columns.
             dgrMarkers.AutoGenerateColumns = false;
@@ -239,7 +244,11 @@ namespace SeFiRe
         {
             try
             {
-                if (bIgnorePositionChanged) return;
+                // Mono raises PositionChanged on every ResetBindings, also when the position stays
+                // where it was; only a real move goes on to the editor.
+                int last = lastMarkerPosition;
+                lastMarkerPosition = bsMarkers.Position;
+                if (bIgnorePositionChanged || last == lastMarkerPosition) return;
                 // Current is null when the list is empty.
                 var m = bsMarkers.Current as AudioMarker;
                 if (m == null) return;
@@ -368,7 +377,8 @@ namespace SeFiRe
                                 var audioMarker = new AudioMarker
                                 {
                                     Label = cols.Length > 3 ? cols[3] : "",
-                                    Position = f
+                                    Position = f,
+                                    MarkerCollection = wavEditor.AudioMarkers
                                 };
                                 wavEditor.AudioMarkers.Add(audioMarker);
                             }
