@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Settings")]
     public class SettingsDialogTests
     {
         [Fact]
