@@ -9,15 +9,14 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// BassAudioReader and BassAudioPlayer over the Bass.Net stand-in. Both share its static
-    /// state, so they sit in one class and do not run in parallel.
+    /// BassAudioReader and BassAudioPlayer over the Bass.Net stand-in.
     /// </summary>
     public class BassTests
     {
         // Writes a stereo 44100 Hz sine of the given length, amplitude 0.5 on both sides.
         private static string MakeWav(double seconds)
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+            string file = Path.Combine(Recording.Dir, Guid.NewGuid() + ".wav");
             var samples = new float[(int)(seconds * 44100) * 2];
             for (int i = 0; i < samples.Length; i++)
                 samples[i] = 0.5f * (float)Math.Sin(2 * Math.PI * 440 * (i / 2) / 44100.0);

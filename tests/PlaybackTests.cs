@@ -13,7 +13,7 @@ namespace Tests
         // A mono 8 kHz sine of the given length in the temp folder.
         private static string MakeWav(double seconds)
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+            string file = Path.Combine(Recording.Dir, Guid.NewGuid() + ".wav");
             using (var w = new WaveFileWriter(file, new WaveFormat(8000, 16, 1)))
             {
                 for (int i = 0; i < seconds * 8000; i++)

@@ -2,19 +2,33 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using NAudio.Wave;
+using Xunit;
+
+// The tests share the settings, the stand-ins' static state and, under Mono, one WinForms
+// message queue per thread, and some measure wall time: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
     /// <summary>
     /// Test recordings at 22050 Hz mono: espeak-ng speech, 3 s of silence, a 20 s tremolo chord,
-    /// 3 s of silence and speech again. Made once per test run in a temporary folder.
+    /// 3 s of silence and speech again. Made once per test run in the output folder.
     /// </summary>
     static class Recording
     {
         public const int Rate = 22050;
         private static readonly Lazy<string> s_Mix = new Lazy<string>(MakeMix);
 
-        public static string Dir { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sefire-tests-" + Guid.NewGuid().ToString("N"))).FullName;
+        public static string Dir { get; } = MakeDir(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "recordings"));
+
+        private static string MakeDir(string dir)
+        {
+            if (Directory.Exists(dir))
+            {
+                Directory.Delete(dir, true);
+            }
+            return Directory.CreateDirectory(dir).FullName;
+        }
 
         /// <summary>A fresh copy of the mix, so that each test has its own .sfr cache.</summary>
         public static string CopyOfMix()

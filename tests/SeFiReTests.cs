@@ -8,10 +8,6 @@ using static Tests.EditorTests;
 
 namespace Tests
 {
-    /// <summary>
-    /// The main window. Shares the settings with SettingsDialogTests, so they do not run in parallel.
-    /// </summary>
-    [Collection("Settings")]
     public class SeFiReTests
     {
         [Fact]

@@ -6,7 +6,6 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("Settings")]
     public class SettingsDialogTests
     {
         [Fact]
