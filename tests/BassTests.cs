@@ -13,51 +13,32 @@ namespace Tests
     /// </summary>
     public class BassTests
     {
-        // Writes a stereo 44100 Hz sine of the given length, amplitude 0.5 on both sides.
-        private static string MakeWav(double seconds)
-        {
-            string file = Path.Combine(Recording.Dir, Guid.NewGuid() + ".wav");
-            var samples = new float[(int)(seconds * 44100) * 2];
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = 0.5f * (float)Math.Sin(2 * Math.PI * 440 * (i / 2) / 44100.0);
-            using (var w = new WaveFileWriter(file, new WaveFormat(44100, 16, 2)))
-                w.WriteSamples(samples, 0, samples.Length);
-            return file;
-        }
-
         [Fact]
         public void ReaderGivesMonoSamplesAtTheAskedRate()
         {
-            string file = MakeWav(1.0);
-            try
+            string file = Recording.Sine(1, 44100, 2);
+            int total = 0;
+            float peak = 0;
+            using (var reader = new BassAudioReader(file, 22050))
             {
-                int total = 0;
-                float peak = 0;
-                using (var reader = new BassAudioReader(file, 22050))
+                Assert.Equal(22050, reader.SampleRate);
+                Assert.Equal(1, reader.Channels);
+                var buf = new float[4096];
+                int n;
+                while ((n = reader.Read(buf, 0, buf.Length)) > 0)
                 {
-                    Assert.Equal(22050, reader.SampleRate);
-                    Assert.Equal(1, reader.Channels);
-                    var buf = new float[4096];
-                    int n;
-                    while ((n = reader.Read(buf, 0, buf.Length)) > 0)
-                    {
-                        total += n;
-                        for (int i = 0; i < n; i++) peak = Math.Max(peak, Math.Abs(buf[i]));
-                    }
+                    total += n;
+                    for (int i = 0; i < n; i++) peak = Math.Max(peak, Math.Abs(buf[i]));
                 }
-                Assert.InRange(total, 21600, 22100);
-                Assert.InRange(peak, 0.4f, 0.6f);
             }
-            finally
-            {
-                File.Delete(file);
-            }
+            Assert.InRange(total, 21600, 22100);
+            Assert.InRange(peak, 0.4f, 0.6f);
         }
 
         [Fact]
         public void PlayerPlaysPausesSeeksAndEnds()
         {
-            string file = MakeWav(1.0);
+            string file = Recording.Sine(1, 44100, 2);
             var player = new BassAudioPlayer();
             var ended = new ManualResetEventSlim();
             try
@@ -88,7 +69,6 @@ namespace Tests
             finally
             {
                 player.DisposeAudioPlayer();
-                File.Delete(file);
             }
         }
     }

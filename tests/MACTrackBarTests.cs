@@ -10,7 +10,7 @@ namespace Tests
         /// <summary>Exposes the protected input handlers to simulate the user.</summary>
         private class UserTrackBar : MACTrackBar
         {
-            public void Click(int x) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, Height / 2, 0));
+            public void ClickAt(int x) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, Height / 2, 0));
             public void Key(Keys key) => OnKeyDown(new KeyEventArgs(key));
         }
 
@@ -50,9 +50,9 @@ namespace Tests
             tb.Key(Keys.Left);
             tb.Key(Keys.Up);
             tb.Key(Keys.Up);
-            tb.Click(0);
-            tb.Click(0);
-            tb.Click(tb.Width - 1);
+            tb.ClickAt(0);
+            tb.ClickAt(0);
+            tb.ClickAt(tb.Width - 1);
             Assert.Equal(new decimal[] { 7, 6, 5, 6, 0, 6 }, changed);
             Assert.Equal(4, scrolls);
         }

@@ -10,22 +10,10 @@ namespace Tests
 {
     public class PlaybackTests
     {
-        // A mono 8 kHz sine of the given length in the temp folder.
-        private static string MakeWav(double seconds)
-        {
-            string file = Path.Combine(Recording.Dir, Guid.NewGuid() + ".wav");
-            using (var w = new WaveFileWriter(file, new WaveFormat(8000, 16, 1)))
-            {
-                for (int i = 0; i < seconds * 8000; i++)
-                    w.WriteSample(0.5f * (float)Math.Sin(2 * Math.PI * 440 * i / 8000));
-            }
-            return file;
-        }
-
         [Fact]
         public void PlayAdvancesAndEnds()
         {
-            string file = MakeWav(1);
+            string file = Recording.Sine(1, 8000, 1);
             var ended = new ManualResetEventSlim();
             var player = new NAudioAudioPlayer();
             player.InitAudioPlayer(file, (s, e) => ended.Set());
@@ -37,13 +25,12 @@ namespace Tests
             Assert.True(ended.Wait(5000));
             Assert.Equal(AudioPlaybackStateEnum.Stopped, player.AudioPlaybackState);
             player.DisposeAudioPlayer();
-            File.Delete(file);
         }
 
         [Fact]
         public void SpeedFactorsScaleTheRate()
         {
-            string file = MakeWav(5);
+            string file = Recording.Sine(5, 8000, 1);
             var player = new NAudioAudioPlayer();
             player.InitAudioPlayer(file);
             player.Play();
@@ -59,7 +46,6 @@ namespace Tests
             }
             double half = Rate(2f), twice = Rate(0.5f);
             player.DisposeAudioPlayer();
-            File.Delete(file);
 
             // 0.5 against 2 times the wall-clock rate.
             Assert.InRange(twice / half, 2.5, 6);

@@ -10,11 +10,7 @@ namespace Tests
         [Fact]
         public void ReadMeasureAndSeekAFile()
         {
-            string file = Path.Combine(Recording.Dir, "stereo.wav");
-            using (var w = new WaveFileWriter(file, new WaveFormat(44100, 16, 2)))
-            {
-                w.Write(new byte[44100 * 4 * 2], 0, 44100 * 4 * 2);
-            }
+            string file = Recording.Sine(2, 44100, 2);
 
             Assert.Equal(2.0, NAudioUtils.SoundFileLength(file), 3);
 

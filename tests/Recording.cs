@@ -74,6 +74,20 @@ namespace Tests
             return mix;
         }
 
+        /// <summary>A 440 Hz sine of amplitude 0.5 on every channel, in a new file.</summary>
+        public static string Sine(double seconds, int rate, int channels)
+        {
+            string file = Path.Combine(Dir, Guid.NewGuid().ToString("N") + ".wav");
+            using (var writer = new WaveFileWriter(file, new WaveFormat(rate, 16, channels)))
+            {
+                for (int i = 0; i < seconds * rate * channels; i++)
+                {
+                    writer.WriteSample(0.5f * (float)Math.Sin(2 * Math.PI * 440 * (i / channels) / rate));
+                }
+            }
+            return file;
+        }
+
         private static void Write(WaveFileWriter writer, int seconds, Func<double, float> signal)
         {
             for (int i = 0; i < seconds * Rate; i++)
