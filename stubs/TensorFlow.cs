@@ -2,7 +2,6 @@
 // holds only the members TensorflowClassifier calls and runs no model: Run answers every input
 // item with equal scores for the four classes.
 using System;
-using System.Collections.Generic;
 
 namespace TensorFlow
 {
@@ -19,30 +18,16 @@ namespace TensorFlow
 
     public class TFOperation
     {
-        private readonly TFOutput m_Output = new TFOutput();
-
-        public TFOutput this[int index] => m_Output;
+        public TFOutput this[int index] => new TFOutput();
     }
 
     public class TFGraph : IDisposable
     {
-        private readonly Dictionary<string, TFOperation> m_Operations = new Dictionary<string, TFOperation>();
-
         public void Import(TFBuffer graphDef)
         {
         }
 
-        public TFOperation this[string name]
-        {
-            get
-            {
-                if (!m_Operations.ContainsKey(name))
-                {
-                    m_Operations[name] = new TFOperation();
-                }
-                return m_Operations[name];
-            }
-        }
+        public TFOperation this[string name] => new TFOperation();
 
         public void Dispose()
         {
