@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using SeFiRe.Properties;
@@ -28,6 +29,24 @@ namespace Tests
 
                 Assert.InRange(low, 1, grid.Rows.Count - 1);
                 Assert.Equal(editor.AudioMarkers.Select(x => x.Time), grid.Rows.Cast<DataGridViewRow>().Select(x => ((AudioMarker)x.DataBoundItem).Time));
+            }
+        }
+
+        [Fact]
+        public void ChosenRowStaysCurrentWhileThePositionTimerTicks()
+        {
+            using (var form = new SeFiRe.SeFiRe())
+            {
+                var editor = Find<SplitContainer>(form, "splitContainer1").Panel1.Controls.OfType<WaveEditorControl>().Single();
+                Load(form, editor);
+                var grid = Find<DataGridView>(form, "dgrMarkers");
+                Find<MACTrackBar>(form, "tbrSensitivity").Value = 100;
+                Find<Button>(form, "btnSegment").PerformClick();
+                grid.CurrentCell = grid.Rows[1].Cells[0];
+
+                var clock = Stopwatch.StartNew();
+                Pump(() => clock.ElapsedMilliseconds > 300);
+                Assert.Equal(1, grid.CurrentRow.Index);
             }
         }
 

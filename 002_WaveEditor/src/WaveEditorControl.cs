@@ -1212,14 +1212,14 @@ namespace WaveEditor
                 else
                     fCurPos = (float)m_Player.CurrentTotalSeconds;
 
-                // The marker event fires only when the position moved and the preceding marker
-                // changed. Before the first marker it fires with null.
+                // The marker event fires only when the position moved and the marker at or before
+                // it changed. Before the first marker it fires with null.
                 if (m_CurrentPositionOnTick != fCurPos
                     && AudioMarkers != null
                     && AudioMarkers.Count > 0)
                 {
                     var m = AudioMarkers
-                        .FindAll(x => x.Position < fCurPos)
+                        .FindAll(x => x.Position <= fCurPos)
                         .OrderByDescending(x => x.Position)
                         .FirstOrDefault();
 
