@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using NAudio.Dsp;
 
 namespace WaveEditor
 {
@@ -7,7 +9,7 @@ namespace WaveEditor
     /// Output frames are linearly interpolated between input frames. The unread input and the
     /// fractional read position carry over from call to call, so a stream resampled in pieces has
     /// no seams. While the output rate is below the input rate, new input first passes a cascade
-    /// of low-pass biquads.
+    /// of NAudio's low-pass biquads.
     /// </summary>
     public class ChangeSampleRateResampler
     {
@@ -17,9 +19,8 @@ namespace WaveEditor
         private double m_Step = 1;                  // input frames per output frame
         private int m_FilterCount;
         private float m_FilterPos, m_FilterQ;
-        private double m_FilterStep;                // step the coefficients below were made for
-        private double m_B0, m_A1, m_A2;            // low-pass biquad; b1 = 2 * b0 and b2 = b0
-        private double[] m_State;                   // x1, x2, y1, y2 per stage and channel, null while unfiltered
+        private double m_FilterStep;                // step the filters below were set for
+        private BiQuadFilter[] m_Filters;           // one per stage and channel, null while unfiltered
 
         /// <summary>
         /// Interpolation is always linear (sinc is not implemented). filterCount is the number of
@@ -83,7 +84,7 @@ namespace WaveEditor
             if (step > 1 && m_FilterCount > 0)
                 LowPass(m_Held, avail, channels, step);
             else
-                m_State = null;
+                m_Filters = null;
 
             int n = 0;
             for (; n < outFrames; n++, m_Pos += step)
@@ -109,33 +110,23 @@ namespace WaveEditor
 
         private void LowPass(int from, int to, int channels, double step)
         {
-            if (m_FilterStep != step)
-            {
-                // Cookbook low-pass with its cutoff at m_FilterPos of the output Nyquist frequency.
-                double w = Math.PI * m_FilterPos / step, cs = Math.Cos(w), alpha = Math.Sin(w) / (2 * m_FilterQ);
-                m_B0 = (1 - cs) / 2 / (1 + alpha);
-                m_A1 = -2 * cs / (1 + alpha);
-                m_A2 = (1 - alpha) / (1 + alpha);
-                m_FilterStep = step;
-            }
-            if (m_State == null || m_State.Length != m_FilterCount * channels * 4)
-                m_State = new double[m_FilterCount * channels * 4];
+            // In units of the output Nyquist frequency the input rate is 2 * step, so the cutoff
+            // lies at m_FilterPos of the output Nyquist frequency.
+            float rate = (float)(2 * step);
+            if (m_Filters == null || m_Filters.Length != m_FilterCount * channels)
+                m_Filters = Enumerable.Range(0, m_FilterCount * channels).Select(i => BiQuadFilter.LowPassFilter(rate, m_FilterPos, m_FilterQ)).ToArray();
+            else if (m_FilterStep != step)
+                foreach (BiQuadFilter f in m_Filters)
+                    f.SetLowPassFilter(rate, m_FilterPos, m_FilterQ);
+            m_FilterStep = step;
 
             for (int s = 0; s < m_FilterCount; s++)
             {
                 for (int c = 0; c < channels; c++)
                 {
-                    int z = (s * channels + c) * 4;
+                    BiQuadFilter f = m_Filters[s * channels + c];
                     for (int k = from * channels + c; k < to * channels; k += channels)
-                    {
-                        double x = m_Buffer[k];
-                        double y = m_B0 * (x + 2 * m_State[z] + m_State[z + 1]) - m_A1 * m_State[z + 2] - m_A2 * m_State[z + 3];
-                        m_State[z + 1] = m_State[z];
-                        m_State[z] = x;
-                        m_State[z + 3] = m_State[z + 2];
-                        m_State[z + 2] = y;
-                        m_Buffer[k] = (float)y;
-                    }
+                        m_Buffer[k] = f.Transform(m_Buffer[k]);
                 }
             }
         }
