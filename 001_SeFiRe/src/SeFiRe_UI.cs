@@ -497,9 +497,9 @@ namespace SeFiRe
             try
             {
                 var dataGridView = sender as DataGridView;
-                // Space goes to the editor only from the read-only No column, so typing a space in
-                // the Time or Description cells still works.
-                if (e.KeyCode == Keys.Space && dataGridView.CurrentCell.ColumnIndex < 1)
+                // Space goes to the editor only from the read-only No column or with no current
+                // cell, so typing a space in the Time or Description cells still works.
+                if (e.KeyCode == Keys.Space && (dataGridView.CurrentCell?.ColumnIndex ?? 0) < 1)
                 {
                     wavEditor.WaveEditor_KeyDown(sender, new KeyEventArgs(e.KeyCode));
                 }
