@@ -16,6 +16,7 @@ namespace Un4seen.Bass
         BASS_DEFAULT = 0,
         BASS_SAMPLE_FLOAT = 0x100,
         BASS_FX_FREESOURCE = 0x10000,
+        BASS_MIXER_END = 0x10000,
         BASS_STREAM_DECODE = 0x200000,
         BASS_MIXER_CHAN_DOWNMIX = 0x400000
     }
@@ -76,6 +77,7 @@ namespace Un4seen.Bass
         public Channel Src;            // tempo stream: the source it plays
         public float TempoFreq;        // tempo stream: source frames per wall second
         public bool Playing;
+        public bool Endless;           // mixer without MIXER_END: silence after its source ends
         public double Last, Carry;     // wall clock at the last step, part frame left over
         public List<Action> Ends = new List<Action>();
     }
@@ -159,6 +161,15 @@ namespace Un4seen.Bass
                 s_Error = BASSError.BASS_ERROR_UNKNOWN;
                 return 0;
             }
+        }
+
+        public static bool BASS_StreamFree(int handle)
+        {
+            var c = Get(handle);
+            if (c == null) return false;
+            lock (Channels) Channels.Remove(handle);
+            c.File?.Dispose();
+            return true;
         }
 
         public static BASS_CHANNELINFO BASS_ChannelGetInfo(int handle)
@@ -247,12 +258,17 @@ namespace Un4seen.Bass
         }
 
         /// <summary>
-        /// Answers the bytes read, 0 at the end and -1 for an unknown handle.
+        /// Answers the bytes read, 0 at the end and -1 for an unknown handle. A mixer made without
+        /// MIXER_END never ends: past its source's end it gives silence.
         /// </summary>
         public static int BASS_ChannelGetData(int handle, float[] buffer, int length)
         {
-            var d = Get(handle)?.Data;
-            return d == null ? -1 : d.Read(buffer, 0, length / 4) * 4;
+            var c = Get(handle);
+            if (c?.Data == null) return -1;
+            int n = c.Data.Read(buffer, 0, length / 4);
+            if (!c.Endless) return n * 4;
+            Array.Clear(buffer, n, length / 4 - n);
+            return length / 4 * 4;
         }
 
         private static void Run()

@@ -8,7 +8,7 @@ namespace Un4seen.Bass.AddOn.Mix
     {
         public static int BASS_Mixer_StreamCreate(int freq, int chans, BASSFlag flags)
         {
-            return Bass.Add(new Channel { Freq = freq, Chans = chans });
+            return Bass.Add(new Channel { Freq = freq, Chans = chans, Endless = (flags & BASSFlag.BASS_MIXER_END) == 0 });
         }
 
         /// <summary>

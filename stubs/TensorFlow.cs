@@ -34,7 +34,7 @@ namespace TensorFlow
         }
     }
 
-    public class TFTensor
+    public class TFTensor : IDisposable
     {
         private readonly Array m_Value;
 
@@ -49,6 +49,10 @@ namespace TensorFlow
         }
 
         public object GetValue(bool jagged = false) => m_Value;
+
+        public void Dispose()
+        {
+        }
     }
 
     public class TFSession : IDisposable

@@ -25,7 +25,8 @@ namespace Tests
                 Assert.Equal(1, reader.Channels);
                 var buf = new float[4096];
                 int n;
-                while ((n = reader.Read(buf, 0, buf.Length)) > 0)
+                // Bounded, so a reader that never ends fails instead of hanging.
+                while (total < 2 * 22050 && (n = reader.Read(buf, 0, buf.Length)) > 0)
                 {
                     total += n;
                     for (int i = 0; i < n; i++) peak = Math.Max(peak, Math.Abs(buf[i]));

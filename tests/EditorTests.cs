@@ -134,6 +134,13 @@ namespace Tests
             using (var form = new Form { Size = new Size(1000, 500) })
             {
                 var editor = Open(form);
+                var play = Find<RoundButton>(editor, "btnPlay");
+                int changes = 0;
+                play.EnabledChanged += (s, e) => changes++;
+                play.Enabled = false;
+                play.Enabled = true;
+                Assert.Equal(2, changes);
+
                 editor.Play();
                 Pump(() => CursorTime(editor) > 0.3f);
                 editor.Stop();

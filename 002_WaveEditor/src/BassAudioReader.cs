@@ -14,6 +14,7 @@ namespace WaveEditor
         private readonly bool m_DisposeBass = true;
 
         private readonly int? m_Mixer;
+        private readonly int m_Source;
 
         public int SampleRate => m_Mixer != null ? m_SampleRate : 0;
         public int Channels => 1; 
@@ -33,20 +34,26 @@ namespace WaveEditor
             int chan = Bass.BASS_StreamCreateFile(fileName, 0L, 0L, BASSFlag.BASS_SAMPLE_FLOAT | BASSFlag.BASS_STREAM_DECODE);
 
             if(chan == 0)
+            {
+                if (m_DisposeBass) Bass.BASS_Free();
                 throw new Exception("Cannot open bass audio file!");
+            }
+            m_Source = chan;
 
             var info = Bass.BASS_ChannelGetInfo(chan);
             m_SampleRate = sampleRate ?? info.freq;
 
             // A one-channel mixer with DOWNMIX folds the source channels into mono and resamples
-            // to m_SampleRate.
-            m_Mixer = new int?(BassMix.BASS_Mixer_StreamCreate(m_SampleRate, 1, BASSFlag.BASS_SAMPLE_FLOAT | BASSFlag.BASS_STREAM_DECODE));
+            // to m_SampleRate. MIXER_END ends it with its source, so Read returns 0 at the end.
+            m_Mixer = new int?(BassMix.BASS_Mixer_StreamCreate(m_SampleRate, 1, BASSFlag.BASS_SAMPLE_FLOAT | BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_END));
             BassMix.BASS_Mixer_StreamAddChannel(m_Mixer.Value, chan, BASSFlag.BASS_MIXER_CHAN_DOWNMIX);
 
         }
 
         public void Dispose()
         {
+            Bass.BASS_StreamFree(m_Mixer.Value);
+            Bass.BASS_StreamFree(m_Source);
             if (m_DisposeBass) Bass.BASS_Free();
         }
 

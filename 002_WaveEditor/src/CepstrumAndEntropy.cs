@@ -378,13 +378,14 @@ namespace WaveEditor
         void InitFourHzMod()
         {
             // This is the number of hops in half a second. With a 1024 hop at 44100 Hz it is
-            // 21.53, rounded to 22 taps. The divisor on the next line needs at least 2 taps.
+            // 21.53, rounded to 22 taps. The taps span the half second, so the cosine makes two
+            // turns over them: 4 Hz. The divisor on the next line needs at least 2 taps.
             double fourHzFrames = 0.5 / ((double)StepSize / (double)m_SampleRate);
             int fourHzFramesInt = (int)Math.Round(fourHzFrames);
             fourHzCos = new float[fourHzFramesInt];
             for (int i = 0; i < fourHzFramesInt; i++)
             {
-                fourHzCos[i] = (float)Math.Cos(8.0 * Math.PI * fourHzFrames * i / (fourHzFramesInt - 1));
+                fourHzCos[i] = (float)Math.Cos(8.0 * Math.PI * 0.5 * i / (fourHzFramesInt - 1));
             }
         }
 

@@ -106,6 +106,7 @@ namespace WaveEditor
             }
             var results = Results[m_FeatureNames[name]] as List<float[]>;
 
+            processingBuffer.AddRange(vals);
             if (isLastFrame)
             {
                 for (var i = 0; i < (WinSize - 1) / 2; i++)
@@ -113,7 +114,6 @@ namespace WaveEditor
                     processingBuffer.Add(vals.Last());
                 }
             }
-            processingBuffer.AddRange(vals);
 
             var j = 0;
             // With a 5-tap filter and 2 padding frames, a first chunk of 10 frames gives 12
@@ -165,6 +165,7 @@ namespace WaveEditor
             }
             var results = Results[m_FeatureNames[name]] as List<float>;
 
+            processingBuffer.AddRange(vals);
             if (isLastFrame)
             {
                 for (var i = 0; i < (WinSize - 1) / 2; i++)
@@ -172,7 +173,6 @@ namespace WaveEditor
                     processingBuffer.Add(vals.Last());
                 }
             }
-            processingBuffer.AddRange(vals);
 
             var j = 0;
             for (; j < processingBuffer.Count - m_DeltaFilter.Length + 1; j++)

@@ -57,7 +57,8 @@ namespace WaveEditor
             if (valueBuffer.Count == 0)
             {
                 InitBuffers(x);
-                valueBuffer.Add(x);
+                // The prefill values are all equal, so x goes before them when it is smaller.
+                valueBuffer.Insert(x < valueBuffer[0] ? 0 : valueBuffer.Count, x);
             }
             else
             {
@@ -101,12 +102,13 @@ namespace WaveEditor
         {
             // Together with the prefill in InitBuffers, this yields one output per input. For
             // example, size 5 prefills 3 values and the first output comes on the third input, so
-            // 2 outputs lag and 2 padded values make them up.
+            // 2 outputs lag and 2 padded values make them up. With bFillWithFirstValue they repeat
+            // the last input, the newest entry of the ring.
             int samplesToAdd = (int)Math.Floor((winSize - 1) / 2.0);
 
             for (int i = 0; i < samplesToAdd; i++)
             {
-                Add(bFillWithFirstValue ? valueBuffer.Last() : 0f);
+                Add(bFillWithFirstValue ? indexBuffer[(index + winSize - 1) % winSize] : 0f);
             }
         }
 
@@ -141,6 +143,8 @@ namespace WaveEditor
                 valueBuffer.Add(x);
                 indexBuffer[index++] = x;
             }
+            // Size 2 or less fills the whole ring, so the next write wraps to 0.
+            index %= winSize;
         }
 
         public void RemoveRange(int ix, int len)

@@ -398,15 +398,15 @@ namespace WaveEditor
                     {
                         if (i > 0 && startEnd[i - 1].Item2 > 0.01f)
                         {
-                            MatlabHelpers.Fill(mutualClasses, startEnd[i-1].Item2, startEnd[i].Item1, nextInd - startEnd[i].Item1 + 1);
+                            MatlabHelpers.Fill(mutualClasses, startEnd[i-1].Item2, startEnd[i].Item1, nextInd - startEnd[i].Item1);
                         }
                         else if (i < startEnd.Count - 1 && startEnd[i + 1].Item2 > 0.01f)
                         {
-                            MatlabHelpers.Fill(mutualClasses, startEnd[i + 1].Item2, startEnd[i].Item1, nextInd - startEnd[i].Item1 + 1);
+                            MatlabHelpers.Fill(mutualClasses, startEnd[i + 1].Item2, startEnd[i].Item1, nextInd - startEnd[i].Item1);
                         }
                         else
                         {
-                            MatlabHelpers.Fill(mutualClasses, 0, startEnd[i].Item1, nextInd - startEnd[i].Item1 + 1);
+                            MatlabHelpers.Fill(mutualClasses, 0, startEnd[i].Item1, nextInd - startEnd[i].Item1);
                         }
                     }
                 }

@@ -89,6 +89,13 @@ namespace WaveEditor
 
             float fileLengthInSec = rms.Length * m_AudioAnalysis.StatStepInSec;
 
+            // Classes is padded to the silence length first, so klCurve and energyCurve match.
+            while (m_AudioAnalysis.Classes.Count < silence.Length)
+            {
+                m_AudioAnalysis.Classes.Add(m_AudioAnalysis.Classes.Last());
+                m_AudioAnalysis.EnergyPerc.Add(m_AudioAnalysis.EnergyPerc.Last());
+            }
+
             float[] klCurve = CalculateKlCurve(rms, silence);
             // Filter width is capped at half the file length so short files still get a filter
             // that fits. The smoothed KL curve is then made binary at KlThreshold.
@@ -107,12 +114,6 @@ namespace WaveEditor
                 klCurve[i] = Math.Max(0, Math.Min(klCurve[i], 1));
 
             // get energyCurve
-            while (m_AudioAnalysis.Classes.Count < silence.Length)
-            {
-                m_AudioAnalysis.Classes.Add(m_AudioAnalysis.Classes.Last());
-                m_AudioAnalysis.EnergyPerc.Add(m_AudioAnalysis.EnergyPerc.Last());
-            }
-
             // energyMult[i] is the class-weighted scale, e.g. 0.5 solo and 0.5 speech give 1.35.
             float[] energyScale = m_AudioAnalysis.ClassNames.Select(x => energyScaling[x]).ToArray();
             float[] energyMult = new float[m_AudioAnalysis.Classes.Count];

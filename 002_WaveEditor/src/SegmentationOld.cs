@@ -79,7 +79,7 @@ namespace WaveEditor
             // Capacity is about one window per 22 energy values.
             m_Energy = new List<float>((int)Math.Ceiling(0.023219954f * energy.Count / statStep) + 1);
 
-            int ii = 1;
+            int ii = 0;
             // Window starts are round(ii × 22.0) energy values apart, since statStep × 11025 / 256
             // ≈ 22.0, giving 0, 22, 44 and so on. The bound keeps every 132-value window inside
             // the list, so fewer than 132 values give no windows.
@@ -158,7 +158,7 @@ namespace WaveEditor
                 }
             }
             // Closes a run that reaches the last frame, so both lists have equal length.
-            if (peakDetectorBinaryOutput[fsLinear.Length - 1])
+            if (fsLinear.Length > 0 && peakDetectorBinaryOutput[fsLinear.Length - 1])
             {
                 detectedPeakEndPoints.Add(fsLinear.Length - 1);
             }
@@ -170,7 +170,8 @@ namespace WaveEditor
                 float min;
                 int idx;
                 MatlabHelpers.Min(fsLinearDB, detectedPeakStartPoints[i], detectedPeakEndPoints[i] + 1, out min, out idx);
-                int absoluteIndex = detectedPeakStartPoints[i] + idx;
+                // A dip past the end of the class list takes the classes of its last frame.
+                int absoluteIndex = Math.Min(detectedPeakStartPoints[i] + idx, m_AudioAnalysis.Classes.Count - 1);
 
                 float[] leftMean = new float[nChroma];
                 float[] rightMean = new float[nChroma];

@@ -16,6 +16,11 @@ namespace WaveEditor
         private readonly List<float> energyPercent = new List<float>(1000);
         private readonly float statWinSizeSec;
         private readonly float statStepSizeSec;
+        /// <summary>
+        /// Buffer index of the next window centre: the frames left of it that its window needs
+        /// stay buffered from the call before.
+        /// </summary>
+        private int nextCenter;
 
         public int StatWinSize { get; private set; }
         public int StatStepSize { get; private set; }
@@ -82,20 +87,24 @@ namespace WaveEditor
                 // CalcStats depends only on minLen, the window, the step and isLastFrame, so each
                 // feature returns the same count.
                 nTakenSoFar = CalcStats(x[0], x.Length == 1 ? "" : x[1], minLen, bFirst, isLastFrame);
-                bFirst = false;
+                // Vector windows count no silence, so the first scalar feature adds Epercent.
+                bFirst &= x[0].EndsWith("#");
             }
 
-            // The returned center can pass the buffer end, hence the Min. Removing the consumed
-            // frames makes the next call's center 0 continue the step grid.
+            // The returned center can pass the buffer end, hence the Min. Removing the frames
+            // before the next window's left half keeps that window whole, and nextCenter
+            // continues the step grid.
+            int nRemove = Math.Max(0, nTakenSoFar - StatWinSize / 2);
+            nextCenter = nTakenSoFar - nRemove;
             foreach (var buffer in dicBuffers.Values)
             {
-                for (int i = 0, n = Math.Min(nTakenSoFar, buffer.Count); i < n; i++)
+                for (int i = 0, n = Math.Min(nRemove, buffer.Count); i < n; i++)
                 {
                     buffer.RemoveAt(0);
                 }
             }
 
-            silenceBuffer.RemoveRange(0, Math.Min(nTakenSoFar, silenceBuffer.Count));
+            silenceBuffer.RemoveRange(0, Math.Min(nRemove, silenceBuffer.Count));
         }
 
         private void AddToBuffers(Dictionary<string, object> allFeats)
@@ -178,7 +187,7 @@ namespace WaveEditor
             }
             string currentOpName = statName.ToLower();
 
-            int stat = 0;
+            int stat = nextCenter;
             // Except on the last frame, stops about half a window before the end so later windows
             // can be complete. For example, minLen 500 and window 300 stop before center 351.
             while (stat < minLen - (isLastFrame ? 0 : (StatWinSize/2 - 1)))
@@ -229,8 +238,8 @@ namespace WaveEditor
                         }
                     }
 
-                    // Computed once per window, for the first feature only. The epsilon avoids
-                    // dividing by zero. For example, 60 silent frames out of 300 give 0.8.
+                    // Computed once per window, for the first scalar feature only. The epsilon
+                    // avoids dividing by zero. For example, 60 silent frames out of 300 give 0.8.
                     if (bFirst)
                     {
                         energyPercent.Add(1 - nSilence / ((max - min) + float.Epsilon));

@@ -48,7 +48,7 @@ namespace WaveEditor
         {
             base.Destroy();
 
-            TFGraph graph = m_Session.Graph;
+            TFGraph graph = m_Session?.Graph;
             m_Session?.Dispose();
             graph?.Dispose();
         }
@@ -82,6 +82,9 @@ namespace WaveEditor
             var result = output[0];
             // One row of class scores per input vector.
             var rr = (float[][])result.GetValue(true);
+            // The tensors hold native memory; the rows are managed copies.
+            tensor.Dispose();
+            result.Dispose();
 
             ResultBuffer.AddRange(rr);
         }

@@ -846,11 +846,11 @@ namespace WaveEditor
 
                         if (deleteOldPos)
                         {
-                            ret.Union(new Rectangle(oldpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Width - m_TimeLineHeight));
+                            ret.Union(new Rectangle(oldpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Height - m_TimeLineHeight));
                         }
                         if (drawNewPos)
                         {
-                            ret.Union(new Rectangle(xpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Width - m_TimeLineHeight));
+                            ret.Union(new Rectangle(xpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Height - m_TimeLineHeight));
                         }
                         break;
                     }
@@ -878,7 +878,7 @@ namespace WaveEditor
 
                     if (drawNewPos)
                     {
-                        ret.Union(new Rectangle(xpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Width - m_TimeLineHeight));
+                        ret.Union(new Rectangle(xpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Height - m_TimeLineHeight));
                     }
 
                     break;
@@ -904,7 +904,7 @@ namespace WaveEditor
 
                         if (drawNewPos)
                         {
-                            ret.Union(new Rectangle(xpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Width - m_TimeLineHeight));
+                            ret.Union(new Rectangle(xpos, m_TimeLineHeight, 1, pbxWave.ImageBuffer.Height - m_TimeLineHeight));
                         }
                     }
                     break;
@@ -2198,7 +2198,7 @@ namespace WaveEditor
                     // A marker dropped inside the wave area is re-added at the drag position. A
                     // marker dropped outside is deleted, unless its SongID differs from
                     // int.MinValue, in which case it is always kept.
-                    if (pbxWave.Bounds.Contains(e.X, e.Y)
+                    if (pbxWave.ClientRectangle.Contains(e.X, e.Y)
                         || m_DraggingMarker.AudioMarkerDragged.SongID != int.MinValue)
                     {
                         m_DraggingMarker.AudioMarkerDragged.Type = MarkerType.mtNormal;

@@ -56,13 +56,20 @@ namespace WaveEditor.Controls{
             m_Pressed = PressedState.Ignore;
         }
 
-        protected override void OnEnabledChanged(EventArgs e) {
-            if(Enabled){
-                m_Status &= ~Status.Disabled;
-                return;
-            }
+        protected override void Dispose(bool disposing) {
+            if(disposing)
+                bDefault.Dispose();
+            base.Dispose(disposing);
+        }
 
-            m_Status |= Status.Disabled;
+        protected override void OnEnabledChanged(EventArgs e) {
+            if(Enabled)
+                m_Status &= ~Status.Disabled;
+            else
+                m_Status |= Status.Disabled;
+
+            // The base repaints and raises EnabledChanged.
+            base.OnEnabledChanged(e);
         }
         /// <summary>
         /// Every key down is marked handled and the base handler is never called.
@@ -105,7 +112,7 @@ namespace WaveEditor.Controls{
         protected override void OnPaint(PaintEventArgs e) {
             Graphics graphics = e.Graphics;
 
-            var circle = new GraphicsPath();
+            using var circle = new GraphicsPath();
             circle.AddEllipse(DisplayRectangle);
 
             graphics.Clear(BackColor);
