@@ -215,32 +215,32 @@ namespace WaveEditor
     }
 
     /// <summary>
-    /// A value with its sort key d.
+    /// A value with its distance from a target, to sort candidates by.
     /// </summary>
-    internal class k<V, D>
+    internal class ValueWithDistance<V, D>
     {
-        public V v;
-        public D d;
+        public V Value;
+        public D Distance;
 
-        public k(V v, D d)
+        public ValueWithDistance(V value, D distance)
         {
-            this.v = v;
-            this.d = d;
+            Value = value;
+            Distance = distance;
         }
     }
 
     /// <summary>
     /// A value with its index.
     /// </summary>
-    internal class f<V, I>
+    internal class ValueWithIndex<V, I>
     {
-        public V val;
-        public I ix;
+        public V Value;
+        public I Index;
 
-        public f(V val, I ix)
+        public ValueWithIndex(V value, I index)
         {
-            this.val = val;
-            this.ix = ix;
+            Value = value;
+            Index = index;
         }
     }
 }

@@ -367,8 +367,8 @@ namespace WaveEditor
                 }
 
                 // Ties go to the lowest class index, since OrderByDescending is stable.
-                var pmaxw = weightedAvg.Select((x, ind) => new f<float, int>(x, ind)).OrderByDescending(x => x.val)
-                    .Select(x => x.ix).First();
+                var pmaxw = weightedAvg.Select((x, ind) => new ValueWithIndex<float, int>(x, ind)).OrderByDescending(x => x.Value)
+                    .Select(x => x.Index).First();
                 MatlabHelpers.Fill(mutualClasses, (pmaxw + 1) / 2f, ind1, ind2 - ind1 + 1);
             }
 

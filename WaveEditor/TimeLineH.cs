@@ -43,14 +43,14 @@ namespace WaveEditor
             this.Width = p_Width;
 
             // find best frequency
-            k<float, float> x = timings.Select(x_ =>
+            ValueWithDistance<float, float> best = timings.Select(timing =>
             {
                 // Picks the spacing whose major ticks fall closest to 100 px apart. For 1000 px
                 // showing 60 s: 5 s gives 83.3 px (off by 16.7) and 10 s gives 166.7 px, so 5 s
                 // wins. Ties go to the larger spacing.
-                return new k<float, float>(x_, Math.Abs((float)this.Width / ((float)diff.TotalSeconds / x_) - 100));
-            }).OrderBy(y => y.d).First();
-            this.m_CurrentTiming = x.v;
+                return new ValueWithDistance<float, float>(timing, Math.Abs((float)this.Width / ((float)diff.TotalSeconds / timing) - 100));
+            }).OrderBy(y => y.Distance).First();
+            this.m_CurrentTiming = best.Value;
             this.m_OneSpanInPixels = (float)this.Width / ((float)diff.TotalSeconds / this.m_CurrentTiming);
 
             this.DrawRuler(g, 0, this.Width);
