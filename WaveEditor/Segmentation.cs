@@ -17,7 +17,7 @@ namespace WaveEditor
         /// peak or touches either end, and above pauseSegSec it cuts a segment.
         /// </summary>
         private float pauseRemoveSec = 0.8f, pauseKeepSec = 3.0f, pauseSegSec = 1.5f, tooShortSegSec = 2.0f;
-        private float klCurveThrehsold = 10;
+        private float klCurveThreshold = 10;
         private float minPeakDistanceSec = 2;
         private float minSegBoundarySec = 8;
 
@@ -50,12 +50,12 @@ namespace WaveEditor
                 }
                 else
                 {
-                    klCurve[i] = ksSymDiv(m_AudioAnalysis.Classes, m_AudioAnalysis.EnergyPerc, i, windowSize);
+                    klCurve[i] = KlSymDiv(m_AudioAnalysis.Classes, m_AudioAnalysis.EnergyPerc, i, windowSize);
                 }
             }
         }
 
-        private float ksSymDiv(List<float[]> classes, List<float> energyPerc, int c, int ws)
+        private float KlSymDiv(List<float[]> classes, List<float> energyPerc, int c, int ws)
         {
             var leftNonSilframes = new List<float[]>(ws);
             var rightNonSilframes = new List<float[]>(ws);
@@ -282,7 +282,7 @@ namespace WaveEditor
                 CalculateKlCurve();
             }
 
-            var klPeaks = MatlabHelpers.FindPeaks(klCurve, klCurveThrehsold, (int)Math.Round(minPeakDistanceSec / m_AudioAnalysis.StatStepInSec));
+            var klPeaks = MatlabHelpers.FindPeaks(klCurve, klCurveThreshold, (int)Math.Round(minPeakDistanceSec / m_AudioAnalysis.StatStepInSec));
             // The last frame acts as a final boundary so the labelling loop reaches the end of the
             // curve.
             klPeaks.Add(klCurve.Length - 1);

@@ -147,7 +147,7 @@ namespace WaveEditor
             // Steps within sw/2 of either end keep 0 because no full window fits there.
             for (int c = sw / 2; c < klCurve.Length - sw / 2; c++)
             {
-                klCurve[c] = KsSymDiv(m_AudioAnalysis.Classes, silence, energyRms, c, sw);
+                klCurve[c] = KlSymDiv(m_AudioAnalysis.Classes, silence, energyRms, c, sw);
             }
             return klCurve;
         }
@@ -156,7 +156,7 @@ namespace WaveEditor
         /// Symmetric KL divergence between the energy-weighted class histograms before and after c.
         /// Only steps with silence &lt;= 0.5 count.
         /// </summary>
-        private float KsSymDiv(List<float[]> classes, float[] silence, float[] energyRms, int c, int ws)
+        private float KlSymDiv(List<float[]> classes, float[] silence, float[] energyRms, int c, int ws)
         {
             float[] h1 = new float[classes[0].Length];
             float[] h2 = new float[classes[0].Length];

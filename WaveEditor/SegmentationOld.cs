@@ -325,16 +325,15 @@ namespace WaveEditor
 
             for (int i = 0; i < detectedPeakStartPoints.Count - 1;)
             {
-                float minFirst;
+                float maxFirst;
                 int idxFirst;
-                MatlabHelpers.Max(klSumFilt, detectedPeakStartPoints[i], detectedPeakEndPoints[i] + 1, out minFirst, out idxFirst);
+                MatlabHelpers.Max(klSumFilt, detectedPeakStartPoints[i], detectedPeakEndPoints[i] + 1, out maxFirst, out idxFirst);
 
-                float minSecond;
+                float maxSecond;
                 int idxSecond;
-                MatlabHelpers.Max(klSumFilt, detectedPeakStartPoints[i + 1], detectedPeakEndPoints[i + 1] + 1, out minSecond, out idxSecond);
-                // minFirst and minSecond hold maxima. Runs whose maxima are under 40 frames apart
-                // merge into one run, and i is not advanced, so the merged run is then tested
-                // against the next one.
+                MatlabHelpers.Max(klSumFilt, detectedPeakStartPoints[i + 1], detectedPeakEndPoints[i + 1] + 1, out maxSecond, out idxSecond);
+                // Runs whose maxima are under 40 frames apart merge into one run, and i is not
+                // advanced, so the merged run is then tested against the next one.
                 if (idxSecond + detectedPeakStartPoints[i + 1] - idxFirst - detectedPeakStartPoints[i] < 40)
                 {
                     detectedPeakEndPoints[i] = detectedPeakEndPoints[i + 1];
@@ -372,14 +371,14 @@ namespace WaveEditor
                 normalizedProbAndInverse[1] /= divSum;
 
                 float windowingStartIndex = 0;
-                float func = 0;
+                float windowingStartIndexDenom = 0;
                 for (int j = detectedPeakStartPoints[i]; j <= detectedPeakEndPoints[i]; j++)
                 {
                     windowingStartIndex += j * klSumFilt[j];
-                    func += klSumFilt[j];
+                    windowingStartIndexDenom += klSumFilt[j];
                 }
 
-                windowingStartIndex /= func;
+                windowingStartIndex /= windowingStartIndexDenom;
                 // Width grows with run length. For example, a 3-frame run gives sigma 4.
                 float sigma = (detectedPeakEndPoints[i] - detectedPeakStartPoints[i] + 1) / 0.75f;
 

@@ -55,24 +55,24 @@ namespace WaveEditor
 
         public override void AnalyzeData(float[] wavData, int wavDataLength, bool isLastFrame, List<FeatureExtractor> extractorPipe)
         {
-            FeatureExtractor melSpectrogram = FeatureExtractor.GetFromPipe(extractorPipe, FeatureExtractorType.Statistics);
-            if (melSpectrogram == null) return;
+            FeatureExtractor statistics = FeatureExtractor.GetFromPipe(extractorPipe, FeatureExtractorType.Statistics);
+            if (statistics == null) return;
 
             // Results are cleared on every call, even when no features follow.
             ResultBuffer.Clear();
 
-            List<float[]> mspecs = melSpectrogram.Results[InputName] as List<float[]>;
+            List<float[]> spectrumWindows = statistics.Results[InputName] as List<float[]>;
 
-            if (mspecs == null || mspecs.Count == 0) return;
+            if (spectrumWindows == null || spectrumWindows.Count == 0) return;
 
-            int mspecSize = mspecs[0].Length;
-            if (mspecSize != m_ModelDims[0] * m_ModelDims[1]) throw new ArgumentException("Model size does not correspond to input array dimensions!");
+            int windowSize = spectrumWindows[0].Length;
+            if (windowSize != m_ModelDims[0] * m_ModelDims[1]) throw new ArgumentException("Model size does not correspond to input array dimensions!");
 
             // Layout is batch × 140 × 513 × 1. BlockCopy counts bytes, hence the multiplication by
             // sizeof(float).
-            var data = new float[mspecs.Count, m_ModelDims[0], m_ModelDims[1], 1];
-            for (int i = 0; i < mspecs.Count; i++)
-                Buffer.BlockCopy(mspecs[i], 0, data, i * mspecSize * sizeof(float), mspecSize * sizeof(float));
+            var data = new float[spectrumWindows.Count, m_ModelDims[0], m_ModelDims[1], 1];
+            for (int i = 0; i < spectrumWindows.Count; i++)
+                Buffer.BlockCopy(spectrumWindows[i], 0, data, i * windowSize * sizeof(float), windowSize * sizeof(float));
 
             var tensor = new TFTensor(data);
             var runner = m_Session.GetRunner();

@@ -308,7 +308,7 @@ namespace WaveEditor
 
                     // The position timer ticks every 15 ms, driving cursors, blinking and the time
                     // label.
-                    tmPosition.Interval = m_TimeLineHeight;
+                    tmPosition.Interval = 15;
                     tmPosition.Enabled = true;
 
                     // LoadAudioCompleted is raised only on success. A cancelled load changes
