@@ -87,7 +87,7 @@ namespace WaveEditor
             }
             set
             {
-                m_Position = (float)Math.Round(value.Ticks / 10000000.0, 2);
+                m_Position = (float)Math.Round(value.Ticks / (double)TimeSpan.TicksPerSecond, 2);
             }
         }
 
@@ -95,12 +95,12 @@ namespace WaveEditor
         {
             get
             {
-                TimeSpan value = new TimeSpan((long)(Position * 10000000L));
+                TimeSpan value = new TimeSpan((long)(Position * TimeSpan.TicksPerSecond));
                 return string.Format("{0}:{1}:{2}.{3}", new object[] {
                     value.Hours.ToString("00"),
                     value.Minutes.ToString("00"),
                     value.Seconds.ToString("00"), //pad 0's for alignment
-                    Math.Round((double)(value.Ticks % 10000000L) / 10000.0).ToString("000") //pad 0's for alignment
+                    Math.Round((double)(value.Ticks % TimeSpan.TicksPerSecond) / TimeSpan.TicksPerMillisecond).ToString("000") //pad 0's for alignment
                 });
             }
             set
@@ -109,7 +109,7 @@ namespace WaveEditor
                 {
                     // Unparseable text leaves the position unchanged, because the exception is
                     // swallowed.
-                    m_Position = (float)Math.Round(TimeSpan.Parse(value).Ticks / 10000000.0, 2);
+                    m_Position = (float)Math.Round(TimeSpan.Parse(value).Ticks / (double)TimeSpan.TicksPerSecond, 2);
                 }
                 catch { }
             }
@@ -137,8 +137,8 @@ namespace WaveEditor
 
                     if (count < MarkerCollection.Count)
                     {
-                        TimeSpan startTime = new TimeSpan((long)(Position * 10000000f));
-                        TimeSpan endTime = new TimeSpan((long)(MarkerCollection[count].Position * 10000000f));
+                        TimeSpan startTime = new TimeSpan((long)(Position * TimeSpan.TicksPerSecond));
+                        TimeSpan endTime = new TimeSpan((long)(MarkerCollection[count].Position * TimeSpan.TicksPerSecond));
 
                         return endTime - startTime;
                     }
@@ -152,12 +152,12 @@ namespace WaveEditor
         {
             get
             {
-                TimeSpan value = new TimeSpan((long)(Position * 10000000L));
+                TimeSpan value = new TimeSpan((long)(Position * TimeSpan.TicksPerSecond));
                 return string.Format("{0}:{1}:{2}.{3} {4}", new object[] {
                     value.Hours.ToString("00"),
                     value.Minutes.ToString("00"),
                     value.Seconds.ToString("00"), //pad 0's for alignment
-                    Math.Round((double)(value.Ticks % 10000000L) / 10000.0).ToString("000"), //pad 0's for alignment
+                    Math.Round((double)(value.Ticks % TimeSpan.TicksPerSecond) / TimeSpan.TicksPerMillisecond).ToString("000"), //pad 0's for alignment
                     Label
                 });
             }

@@ -65,8 +65,8 @@ namespace WaveEditor
             // Length is given in bytes and the result is in bytes, so dividing by 4 gives floats.
             // An error result of -1 becomes 0.
             int arrived = Bass.BASS_ChannelGetData(m_Mixer.Value, tmpBuffer, count * sizeof(float));
-            Array.Copy(tmpBuffer, 0, buffer, offset, arrived / 4);
-            return arrived / 4;
+            Array.Copy(tmpBuffer, 0, buffer, offset, arrived / sizeof(float));
+            return arrived / sizeof(float);
         }
 
     }

@@ -217,7 +217,7 @@ namespace WaveEditor
             List<float> tuningFreq = new List<float>(100);
             // Semitone steps run from one below 55 Hz to one above 2200 Hz. 12*log2(40) floors to
             // 63, so i runs from -1 to 64, giving 66 frequencies and 64 triangular filters.
-            for (int i = -1; i <= (int)Math.Floor(12 * Math.Log(2200.0 / entropyLoFreq, 2.0)) + 1; i++)
+            for (int i = -1; i <= (int)Math.Floor(12 * Math.Log((double)entropyHiFreq / entropyLoFreq, 2.0)) + 1; i++)
             {
                 tuningFreq.Add((float)(entropyLoFreq * Math.Pow(2.0, i / 12.0)));
             }

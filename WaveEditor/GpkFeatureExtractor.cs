@@ -44,7 +44,7 @@ namespace WaveEditor
                     if (m_Buffer[j] > f) f = m_Buffer[j];
                 }
                 // Keeps the high byte of the 16-bit scale: a peak of 1.0 gives 32767 >> 8 = 127.
-                m_ResultBuffer.Add((byte)((short)Math.Ceiling(f * 32767) >> 8));
+                m_ResultBuffer.Add((byte)((short)Math.Ceiling(f * short.MaxValue) >> 8));
             }
 
             m_Buffer.RemoveRange(0, nSamples);

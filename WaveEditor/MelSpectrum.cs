@@ -46,7 +46,7 @@ namespace WaveEditor
 
             // Filters are built once. Each is stored as its run of nonzero weights plus its first
             // FFT bin, so each band costs only a short dot product per frame.
-            var filterCoeffs = MelBankCoeffs(sampleRate, winSize, NumCoeffs, 50, 8000);
+            var filterCoeffs = MelBankCoeffs(sampleRate, winSize, NumCoeffs, melLowFreq, melHiFreq);
 
             melFilterVal = filterCoeffs.Item1;
             melFilterIx = filterCoeffs.Item2;

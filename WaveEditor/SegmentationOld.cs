@@ -83,14 +83,14 @@ namespace WaveEditor
             // Window starts are round(ii × 22.0) energy values apart, since statStep × 11025 / 256
             // ≈ 22.0, giving 0, 22, 44 and so on. The bound keeps every 132-value window inside
             // the list, so fewer than 132 values give no windows.
-            for (int i = 0; i < energy.Count - statWinSize + 1; i = (int)Math.Round(ii * statStep * 11025.0 / 256))
+            for (int i = 0; i < energy.Count - statWinSize + 1; i = (int)Math.Round(ii * statStep * 11025.0 / step))
             {
                 float temp = 0;
                 for (int j = i; j < i + statWinSize; j++)
                 {
                     temp += energy[j];
                 }
-                m_Energy.Add(temp / 132);
+                m_Energy.Add(temp / statWinSize);
                 ii++;
             }
         }

@@ -76,7 +76,7 @@ namespace WaveEditor
             // The number of major spans to step back so drawing begins at or before
             // p_StartFromPixel.
             int restFromPixel = (int)(Math.Ceiling(((double)startPos - p_StartFromPixel) / this.m_OneSpanInPixels));
-            TimeSpan curTimeFromDrawingStart = new TimeSpan((long)(Math.Ceiling((curTime - restFromPixel * this.m_CurrentTiming) / this.m_CurrentTiming) * this.m_CurrentTiming * 10000000));
+            TimeSpan curTimeFromDrawingStart = new TimeSpan((long)(Math.Ceiling((curTime - restFromPixel * this.m_CurrentTiming) / this.m_CurrentTiming) * this.m_CurrentTiming * TimeSpan.TicksPerSecond));
 
             // Only this region is cleared and redrawn. It is returned so the caller can limit its
             // repaint.
@@ -104,7 +104,7 @@ namespace WaveEditor
                     if (workCounter % numberOfHashes == 0)
                     {
                         g.DrawLine(this.penLine, pos, 0, pos, this.Height);
-                        g.DrawString(this.GetTimeString(curTimeFromDrawingStart.Add(new TimeSpan((long)(this.m_CurrentTiming * counter++ * 10000000)))), this.fnt, this.brFont, pos + 5, 1);
+                        g.DrawString(this.GetTimeString(curTimeFromDrawingStart.Add(new TimeSpan((long)(this.m_CurrentTiming * counter++ * TimeSpan.TicksPerSecond)))), this.fnt, this.brFont, pos + 5, 1);
                     }
                     else
                     {

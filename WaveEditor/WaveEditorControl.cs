@@ -1319,14 +1319,14 @@ namespace WaveEditor
             // Seconds per pixel are GpkSizeInSamples * m_ZoomH / SampleRate. Example: 441 samples
             // at 44100 Hz and zoom 4 give 0.04 s per pixel, so pixel 250 is 10 s. The absolute
             // forms ignore scrolling, and the relative forms add scrHorizontal.Value.
-            return new TimeSpan((long)((p_Pixel) * m_AudioAnalysis.GpkSizeInSamples * m_ZoomH / m_AudioAnalysis.SampleRate * 1e7f));
+            return new TimeSpan((long)((p_Pixel) * m_AudioAnalysis.GpkSizeInSamples * m_ZoomH / m_AudioAnalysis.SampleRate * TimeSpan.TicksPerSecond));
         }
 
         private TimeSpan RelativePixelToTime(float p_Pixel)
         {
             if (m_AudioAnalysis == null)
                 return new TimeSpan(0);
-            return new TimeSpan((long)(RelativePixelToTimeInSec(p_Pixel) * 1e7f));
+            return new TimeSpan((long)(RelativePixelToTimeInSec(p_Pixel) * TimeSpan.TicksPerSecond));
         }
 
         private float RelativePixelToTimeInSec(float p_Pixel)
