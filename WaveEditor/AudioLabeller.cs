@@ -95,7 +95,7 @@ namespace WaveEditor
                 aa.StatStepInSec = ((float) nMainStepSize * statBuf.StatStepSize) / aa.SampleRate;
                 // Example: a spectrum step of 315 samples at 22050 Hz gives about 0.0143 s per
                 // feature frame.
-                aa.FeatureStepInSec = ((float) nMainStepSize) / (float) aa.SampleRate;
+                aa.FeatureStepInSec = (float)nMainStepSize / aa.SampleRate;
 
 
                 aa.GpkSizeInSamples = 128;

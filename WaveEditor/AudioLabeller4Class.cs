@@ -27,7 +27,7 @@ namespace WaveEditor
                 new EnergyFeatureExtractor(this.WinSizeInSec, 0.02321f),
                 new DeltaFeatures(cls.AllFeatures.Where(x => x.StartsWith("Δ"))),
                 new Statistics(cls.AllFeatures, StatWinSizeInSec, StatStepSizeInSec),
-                new Classifier4Class()
+                cls
             };
         }
     }

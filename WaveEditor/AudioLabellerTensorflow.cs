@@ -20,7 +20,7 @@ namespace WaveEditor
         }
 
 
-        protected override System.Collections.Generic.List<FeatureExtractor> GetExtractors()
+        protected override List<FeatureExtractor> GetExtractors()
         {
             return new List<FeatureExtractor>()
             {

@@ -96,12 +96,12 @@ namespace WaveEditor
             get
             {
                 TimeSpan value = new TimeSpan((long)(Position * TimeSpan.TicksPerSecond));
-                return string.Format("{0}:{1}:{2}.{3}", new object[] {
+                return string.Format("{0}:{1}:{2}.{3}",
                     value.Hours.ToString("00"),
                     value.Minutes.ToString("00"),
                     value.Seconds.ToString("00"), //pad 0's for alignment
                     Math.Round((double)(value.Ticks % TimeSpan.TicksPerSecond) / TimeSpan.TicksPerMillisecond).ToString("000") //pad 0's for alignment
-                });
+                );
             }
             set
             {
@@ -153,13 +153,13 @@ namespace WaveEditor
             get
             {
                 TimeSpan value = new TimeSpan((long)(Position * TimeSpan.TicksPerSecond));
-                return string.Format("{0}:{1}:{2}.{3} {4}", new object[] {
+                return string.Format("{0}:{1}:{2}.{3} {4}",
                     value.Hours.ToString("00"),
                     value.Minutes.ToString("00"),
                     value.Seconds.ToString("00"), //pad 0's for alignment
                     Math.Round((double)(value.Ticks % TimeSpan.TicksPerSecond) / TimeSpan.TicksPerMillisecond).ToString("000"), //pad 0's for alignment
                     Label
-                });
+                );
             }
         }
 

@@ -45,7 +45,7 @@ namespace WaveEditor
 
             // A one-channel mixer with DOWNMIX folds the source channels into mono and resamples
             // to m_SampleRate. MIXER_END ends it with its source, so Read returns 0 at the end.
-            m_Mixer = new int?(BassMix.BASS_Mixer_StreamCreate(m_SampleRate, 1, BASSFlag.BASS_SAMPLE_FLOAT | BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_END));
+            m_Mixer = BassMix.BASS_Mixer_StreamCreate(m_SampleRate, 1, BASSFlag.BASS_SAMPLE_FLOAT | BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_END);
             BassMix.BASS_Mixer_StreamAddChannel(m_Mixer.Value, chan, BASSFlag.BASS_MIXER_CHAN_DOWNMIX);
 
         }

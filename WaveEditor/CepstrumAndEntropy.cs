@@ -350,8 +350,7 @@ namespace WaveEditor
                 int fi = (int)Math.Round(f0 * i);
                 if (fi >= fftPow.Length)
                     break;
-                float pfvi = fftPow[fi];
-                pSum += pfvi;
+                pSum += fftPow[fi];
             }
 
             float[] pow5 = new float[5];
@@ -380,7 +379,7 @@ namespace WaveEditor
             // This is the number of hops in half a second. With a 1024 hop at 44100 Hz it is
             // 21.53, rounded to 22 taps. The taps span the half second, so the cosine makes two
             // turns over them: 4 Hz. The divisor on the next line needs at least 2 taps.
-            double fourHzFrames = 0.5 / ((double)StepSize / (double)m_SampleRate);
+            double fourHzFrames = 0.5 / ((double)StepSize / m_SampleRate);
             int fourHzFramesInt = (int)Math.Round(fourHzFrames);
             fourHzCos = new float[fourHzFramesInt];
             for (int i = 0; i < fourHzFramesInt; i++)

@@ -231,7 +231,7 @@ namespace WaveEditor
         {
             // nFft/2+1 bins from 0 Hz to Nyquist. For example, 1024 at 22050 Hz gives 513 bins
             // about 21.5 Hz apart.
-            return Helpers.Linspace(0, (float)sr / 2, (int)(1 + nFft / 2));
+            return Helpers.Linspace(0, (float)sr / 2, 1 + nFft / 2);
         }
     }
 }

@@ -42,8 +42,7 @@ namespace WaveEditor
             if (reader.WaveFormat.Channels == 2)
             { // convert stereo to MONO
                 // Half volume per side keeps the mono sum within 16-bit range.
-                StereoToMonoProvider16 outProvider = new StereoToMonoProvider16(p) { RightVolume = 0.5f, LeftVolume = 0.5f };
-                p = outProvider;
+                p = new StereoToMonoProvider16(p) { RightVolume = 0.5f, LeftVolume = 0.5f };
             }
 
             // The resampler is added only when the rate differs from the one requested.

@@ -76,7 +76,7 @@ namespace WaveEditor
             float[] rms = GpkToRms();
 
             PercentileBuffer percentileBuffer = new PercentileBuffer(
-                (int)Math.Round(1f / m_AudioAnalysis.FeatureStepInSec * 1f),
+                (int)Math.Round(1f / m_AudioAnalysis.FeatureStepInSec),
                 false,
                 50);
             percentileBuffer.AddRange(m_AudioAnalysis.Silence);
@@ -134,9 +134,7 @@ namespace WaveEditor
             for (int i = 0; i < energyCurve.Length; i++)
                 energyCurve[i] = Math.Max(0, Math.Min(energyCurve[i], 1));
 
-            List<float> seg = ProbabilisticSegmentation(energyCurve, klCurve);
-
-            return seg;
+            return ProbabilisticSegmentation(energyCurve, klCurve);
         }
 
         private float[] CalculateKlCurve(float[] energyRms, float[] silence)

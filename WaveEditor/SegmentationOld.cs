@@ -229,7 +229,7 @@ namespace WaveEditor
                 {
                     // Plain assignment means that where pulses of nearby runs overlap, the later
                     // run overwrites the earlier values.
-                    m_EnergyCurve[j] = (float)(normalizedProbAndInverse[1] * MatlabHelpers.NormPdf((float)j, startWindowing, sigma, true));
+                    m_EnergyCurve[j] = normalizedProbAndInverse[1] * MatlabHelpers.NormPdf(j, startWindowing, sigma, true);
                 }
             }
 
@@ -365,7 +365,7 @@ namespace WaveEditor
                 float normedNeg = Math.Sign(neg) * (float)Math.Log(Math.Abs(neg) + 1);
 
                 float probabilityOfPeak = (float)Math.Exp(klPeakProbabilityWeights[0] + normedPos * klPeakProbabilityWeights[1] + normedNeg * klPeakProbabilityWeights[2]);
-                float[] normalizedProbAndInverse = new float[] { (float)probabilityOfPeak, 1 };
+                float[] normalizedProbAndInverse = new float[] { probabilityOfPeak, 1 };
                 float divSum = normalizedProbAndInverse[0] + normalizedProbAndInverse[1];
                 normalizedProbAndInverse[0] /= divSum;
                 normalizedProbAndInverse[1] /= divSum;
@@ -384,7 +384,7 @@ namespace WaveEditor
 
                 for (int j = Math.Max(0, detectedPeakStartPoints[i] - fsPeakWindowLength); j <= Math.Min(m_KLCurve.Length - 1, detectedPeakEndPoints[i] + fsPeakWindowLength); j++)
                 {
-                    m_KLCurve[j] = (float)(normalizedProbAndInverse[1] * MatlabHelpers.NormPdf(j, windowingStartIndex, sigma, true));
+                    m_KLCurve[j] = normalizedProbAndInverse[1] * MatlabHelpers.NormPdf(j, windowingStartIndex, sigma, true);
                 }
             }
         }

@@ -2027,7 +2027,7 @@ namespace WaveEditor
                 }
                 else
                 {
-                    newVal = newVal * (int)scrHorizontal.SmallChange + scrHorizontal.Value;
+                    newVal = newVal * scrHorizontal.SmallChange + scrHorizontal.Value;
                     newVal = Math.Min(Math.Max(newVal, scrHorizontal.Minimum), scrHorizontal.Maximum);
                     if (newVal != scrHorizontal.Value)
                     {
