@@ -607,26 +607,26 @@ namespace WaveEditor
                 var img = m_ImageToLoad ?? Resources.openrecording;
                 // The placeholder image is cropped to the control's aspect ratio and stretched to
                 // fill it. The 0.01 avoids dividing by zero at height 0.
-                var r1 = (float)m_Width / (m_Height + 0.01f);
-                var r2 = (float)img.Width / (img.Height + 0.01f);
-                if (r1 >= r2)
+                var controlRatio = (float)m_Width / (m_Height + 0.01f);
+                var imageRatio = (float)img.Width / (img.Height + 0.01f);
+                if (controlRatio >= imageRatio)
                 {
                     // Example: a 971×388 control (ratio 2.5) and a 400×300 image use source rows
                     // 70..230, the middle 160 rows.
-                    float delta2 = (float)img.Width / r1;
-                    float r = (float)img.Height - delta2;
+                    float sourceHeight = (float)img.Width / controlRatio;
+                    float croppedRows = (float)img.Height - sourceHeight;
                     pbxWave.Graphics.DrawImage(img,
                         RectangleF.FromLTRB(0, 0, m_Width, m_Height),
-                        RectangleF.FromLTRB(0, r / 2, img.Width, img.Height - r / 2),
+                        RectangleF.FromLTRB(0, croppedRows / 2, img.Width, img.Height - croppedRows / 2),
                         GraphicsUnit.Pixel);
                 }
                 else
                 {
-                    float delta = (float)img.Height * r1;
-                    float r2_ = (float)img.Width - delta;
+                    float sourceWidth = (float)img.Height * controlRatio;
+                    float croppedColumns = (float)img.Width - sourceWidth;
                     pbxWave.Graphics.DrawImage(img,
                         RectangleF.FromLTRB(0, 0, m_Width, m_Height),
-                        RectangleF.FromLTRB(r2_ / 2, 0, img.Width - r2_ / 2, img.Height),
+                        RectangleF.FromLTRB(croppedColumns / 2, 0, img.Width - croppedColumns / 2, img.Height),
                         GraphicsUnit.Pixel);
                 }
 
